@@ -32,7 +32,7 @@ namespace AppServer
             List<byte[]> packets;
             lock (Server.Providers)
             {
-                if (!Server.Providers.TryGetValue(ProviderName ?? "", out packets))
+                if (!Server.Providers.TryGetValue(ProviderName, out packets))
                     throw new FaultException("Proveedor desconocido: " + ProviderName);
                 return packets;
             }
