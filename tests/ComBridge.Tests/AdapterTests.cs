@@ -24,7 +24,7 @@ namespace ComBridge.Tests
         }
 
         [Fact]
-        public void ProgramLogin_OnDroppedConnection_AnswersZeroWithErrorText()
+        public void ProgramLogin_OnDroppedConnection_AnswersFailureWithErrorText()
         {
             using (StandIn standIn = new StandIn().LoggedIn())
             {
@@ -32,7 +32,7 @@ namespace ComBridge.Tests
                 standIn.Server.Open();
                 object dataOut;
                 string error;
-                Assert.Equal(0, standIn.Login("secreto", out dataOut, out error));
+                Assert.Equal(1, standIn.Login("secreto", out dataOut, out error));
                 Assert.Equal(0, dataOut);
                 Assert.False(string.IsNullOrEmpty(error));
             }
