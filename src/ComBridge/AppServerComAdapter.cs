@@ -10,7 +10,7 @@ namespace ComBridge
     [ComVisible(true)]
     public interface IAppServerComAdapter
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -32,8 +32,8 @@ namespace ComBridge
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_servicio;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public AppServerComAdapter()
         {
@@ -41,7 +41,7 @@ namespace ComBridge
         void InicializaServer()
         {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -49,11 +49,11 @@ namespace ComBridge
                 throw myexc;
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IRemoteAppService>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_servicio = servicio;
+            com = new ServiceWrapper<IRemoteAppService>(servidor, servicio).Channel;
         }
         void OnChannelFaulted(object sender, EventArgs e)
         {
