@@ -507,8 +507,7 @@ namespace ComBridge
             try
             {
                 object[] lData = (object[])pDataIN;
-                var lint = com.GenerarRMT(lData);
-                return lint;
+                return com.GenerarRMT(lData);
             }
             catch (FaultException ex)
             {
@@ -591,10 +590,10 @@ namespace ComBridge
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] rData1;
-                object[] lData1 = (object[])pDataIN;
-                var lint = com.EjecutarSQL(lData1, out rData1, out pStError);
-                pDataOUT = rData1;
+                object[] rData;
+                object[] lDataIN = (object[])pDataIN;
+                var lint = com.EjecutarSQL(lDataIN, out rData, out pStError);
+                pDataOUT = rData;
                 return lint;
             }
             catch (Exception ex)
